@@ -1,0 +1,7 @@
+namespace BeamCommon.IData
+{
+    public enum ModelsEnum
+    {
+        NAIVE, SNAIVE, NOSBA, COVARIATES, ALL
+    };
+}
