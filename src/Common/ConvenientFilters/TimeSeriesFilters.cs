@@ -39,6 +39,7 @@ namespace BeamCommon
     public IEnumerable<double> Observations
     {
       get { return filter == null ? original.Observations : filter(original.Observations); }
+      set { original.Observations = value; }
     }
 
     public SamplingEnum Sampling
