@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BeamCommon {
   /// <summary>
@@ -176,18 +177,28 @@ namespace BeamCommon {
 namespace BeamCommon.Test {
   public class Assert {
     public static void True(bool val) {
+      if (!val) throw new Exception("Expected true, got false");
     }
     public static void False(bool val) {
+      if (val) throw new Exception("Expected false, got true");
     }
     public static void Equals(int expected, int real) {
+      if (expected != real) throw new Exception("Expected " + expected + ", got " + real);
     }
     public static void Equals<T>(IEnumerable<T> expected, IEnumerable<T> real) {
+      if (!expected.SequenceEqual(real))
+        throw new Exception("Expected [" + string.Join(", ", expected) + "], got [" + string.Join(", ", real) + "]");
     }
     public static void Equals(IEnumerable<double> expected, IEnumerable<double> real, double EPS = 5e-323) {
+      if (expected.Count() != real.Count() || expected.Zip(real, (e, r) => Math.Abs(e - r)).Any(d => !(d <= EPS)))
+        throw new Exception("Expected [" + string.Join(", ", expected) + "] within " + EPS + ", got [" + string.Join(", ", real) + "]");
     }
     public static void Type(Object obj, Type type) {
+      if (obj == null || obj.GetType() != type)
+        throw new Exception("Expected type " + type + ", got " + (obj == null ? "null" : obj.GetType().ToString()));
     }
     public static void NotType(Object obj, Type type) {
+      if (obj != null && obj.GetType() == type) throw new Exception("Expected a type other than " + type);
     }
   }
 }
