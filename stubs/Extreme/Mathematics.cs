@@ -38,8 +38,12 @@ namespace Extreme.Mathematics
 
         public static Vector CumulativeSum(Vector vector)
         {
-            double total = 0;
-            return new Vector(Vector<double>.Build.DenseOfEnumerable(vector.values.Select(x => total += x)));
+            var sums = vector.values.ToArray();
+            for (int i = 1; i < sums.Length; i++)
+            {
+                sums[i] += sums[i - 1];
+            }
+            return new Vector(Vector<double>.Build.DenseOfArray(sums));
         }
 
         public IEnumerator<double> GetEnumerator()
