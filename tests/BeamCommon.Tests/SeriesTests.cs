@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -105,8 +106,7 @@ namespace BeamCommon.UnitTests
         {
             var original = new SimpleSeries(new double[] { 1, 2, 3, 4, 5, 6 }, SamplingEnum.MONTHLY);
             original.AddCovariate(new double[] { 1, 1, 1, 1, 1, 1 });
-            Func<Func<System.Collections.Generic.IEnumerable<double>, System.Collections.Generic.IEnumerable<double>>, double[]> view =
-                filter => new FilteredSeries(original, filter).Observations.ToArray();
+            double[] view(Func<IEnumerable<double>, IEnumerable<double>> filter) => new FilteredSeries(original, filter).Observations.ToArray();
             Assert.Equal(new double[] { 1, 2 }, view(TimeSeriesFilters.Take(2)));
             Assert.Equal(new double[] { 5, 6 }, view(TimeSeriesFilters.Skip(4)));
             Assert.Equal(new double[] { 1, 2 }, view(TimeSeriesFilters.SkipEnd(4)));
