@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Runtime.Loader;
 using Xunit;
 
 namespace BeamCommon.UnitTests
@@ -34,6 +36,20 @@ namespace BeamCommon.UnitTests
             Assert.Equal(new double[] { -109, 11, 225, -94 }, new[] { daysTo[0], daysTo[4], daysTo[11], daysTo[12] });
             Assert.Equal(new double[] { 0, 0, 0, 0, 1, 1, 1, 1, 1, 1, 1, 1, 0, 0, 0, 0, 1 },
                 TsUtils.EasterMonthPast(from).Take(17));
+
+            // The Easter dates under a culture with another calendar, in a fresh copy of the library
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("ar-SA");
+            try
+            {
+                var library = new AssemblyLoadContext("ar-SA", true).LoadFromAssemblyPath(typeof(TsUtils).Assembly.Location);
+                var easter = (DateTime[])library.GetType("BeamCommon.TsUtils").GetField("AllEasterMonths").GetValue(null);
+                Assert.Equal(new DateTime(2026, 4, 5), easter[32]);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
