@@ -36,7 +36,7 @@ namespace BeamCommon.Example
                 var y = series.Observations.ToArray();
                 Console.WriteLine("Series {0}: {1}, KPSS {2:F3}, OCSB {3}, {4} covariate(s)",
                     series.Original.TSID, LabelingTS.Label(series, true), Tests.KPSS(y),
-                    Tests.OCSB(y, 12), series.Covariates == null ? 0 : series.Covariates.Count());
+                    Tests.OCSB(y, 12), series.Covariates.Count());
             }
 
             var last = new FilteredSeries(container.Roots.First(), TimeSeriesFilters.Last(12));

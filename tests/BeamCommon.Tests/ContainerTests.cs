@@ -59,6 +59,7 @@ namespace BeamCommon.UnitTests
             var covariate = series.Covariates.Single();
             Assert.Equal(new object[] { 10, 100, true, 3 }, new object[] { covariate.ID, covariate.MasterID, covariate.Locked, covariate.Lag });
             Assert.Equal(new double[] { 1, 0, 0, 1 }, covariate.X);
+            Assert.Empty(Series(container, 3).Covariates);
 
             series.AddOutlier(new[] { 2 }, 1, 1);
             Assert.Equal(new[] { 2 }, series.Outliers.Single().EventPeriodIDs);

@@ -67,7 +67,7 @@ namespace BeamCommon.IData
     #endregion
 
     #region covariates
-    private List<Covariate> covariates;
+    private List<Covariate> covariates = new List<Covariate>();
 
     public IEnumerable<ICovariate> Covariates { get { return covariates; } }
     #endregion
