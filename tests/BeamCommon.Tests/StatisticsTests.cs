@@ -45,6 +45,11 @@ namespace BeamCommon.UnitTests
             Assert.True(Tests.KPSS(walk) > 0.463);
             Assert.Equal(Tests.KPSS(walk), Tests.KPSS(new NumericalVariable(walk)), 12);
             Assert.Equal(Tests.KPSS(walk), Tests.KPSS(walk.Select(v => v)), 12);
+
+            // +1, -1, ... over 80 values: bandwidth 2, lag-1 products sum to -79 and lag-2 products to 78
+            var alternating = Enumerable.Range(0, 80).Select(t => t % 2 == 0 ? 1.0 : -1.0).ToArray();
+            Assert.All(new[] { Tests.KPSS(alternating), Tests.KPSS(new NumericalVariable(alternating)), Tests.KPSS(alternating.Select(v => v)) },
+                kpss => Assert.Equal(0.01875, kpss, 12));
         }
     }
 }

@@ -373,7 +373,7 @@ namespace BeamCommon
             double p3 = 0;
             for (int i = 1; i <= l; i++)
             {
-                var sum = E.Aggregate(new double[] { 0, 0 }, (past, value) => { past[0] += value * past[1]; past[1] = value; return past; })[0];
+                var sum = E.Skip(i).Zip(E, (value, lagged) => value * lagged).Sum();
                 sum *= (1 - (i / (l + 1.0)));
                 p3 += sum;
             }
@@ -406,7 +406,7 @@ namespace BeamCommon
             double p3 = 0;
             for (int i = 1; i <= l; i++)
             {
-                var sum = E.Aggregate(new double[] { 0, 0 }, (past, value) => { past[0] += value * past[1]; past[1] = value; return past; })[0];
+                var sum = E.Skip(i).Zip(E, (value, lagged) => value * lagged).Sum();
                 sum *= (1 - (i / (l + 1.0)));
                 p3 += sum;
             }
@@ -444,7 +444,7 @@ namespace BeamCommon
             double p3 = 0;
             for (int i = 1; i <= l; i++)
             {
-                var sum = E.Aggregate(new double[] { 0, 0 }, (past, value) => { past[0] += value * past[1]; past[1] = value; return past; })[0];
+                var sum = E.Skip(i).Zip(E, (value, lagged) => value * lagged).Sum();
                 sum *= (1 - (i / (l + 1.0)));
                 p3 += sum;
             }
