@@ -34,6 +34,11 @@ namespace BeamCommon.UnitTests
             }
             Assert.False(Tests.OCSB(new NumericalVariable(noise), 12));
             Assert.True(Tests.OCSB(new NumericalVariable(seasonalWalk), 12));
+
+            // y(t) = 0.8 y(t - 12) + e(t) is stationary: OCSB4 drops the least significant lags, not the most
+            var seasonalAR = Noise(28, 120);
+            for (int t = 12; t < seasonalAR.Length; t++) seasonalAR[t] += 0.8 * seasonalAR[t - 12];
+            Assert.False(Tests.OCSB4(seasonalAR, 12));
         }
 
         [Fact]

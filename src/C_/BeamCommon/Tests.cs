@@ -308,7 +308,7 @@ namespace BeamCommon
 
             LinearRegressionModel model = null;
 
-            double minPvalue = 0d;
+            double maxPvalue = 0d;
 
             int removed = 0;
 
@@ -322,18 +322,18 @@ namespace BeamCommon
 
                 int loser = 1000;
 
-                minPvalue = 1000000000d;
+                maxPvalue = 0d;
                 for (int i = 0; i < seasonalFitOrder + 1 - removed; i++)
                 {                    
-                    var pvalue = model.Parameters[idx - i].PValue;
-                    if (minPvalue > pvalue)
+                    var pvalue = model.Parameters[idx - i + 1].PValue;
+                    if (maxPvalue < pvalue)
                     {
-                        minPvalue = pvalue;
+                        maxPvalue = pvalue;
                         loser = idx - i;
                     }
                 }
 
-                if (minPvalue > 0.05)
+                if (maxPvalue <= 0.05)
                 {
                     break;
                 }
