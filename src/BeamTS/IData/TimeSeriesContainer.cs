@@ -92,7 +92,7 @@ namespace BeamCommon.IData
       {
         foreach (TsCls ts in node.TsList)
         {
-          TimeSeries curr=null, twin = null;
+          TimeSeries curr=null, parent = null;
           if (!series.ContainsKey(ts.TSID))
           {
             curr = new TimeSeries(input, ts, sampling, positive);
@@ -108,16 +108,16 @@ namespace BeamCommon.IData
           {
             if (!series.ContainsKey(ts.ParentTS.TSID))
             {
-              twin = new TimeSeries(input, ts.ParentTS, sampling, positive);
+              parent = new TimeSeries(input, ts.ParentTS, sampling, positive);
               // If enabled, discard series with 0 observations
-              if (twin.Observations.SkipWhile(a => a== 0).Count() < mindata)
+              if (parent.Observations.SkipWhile(a => a== 0).Count() < mindata)
               {
                 continue;
               }
-              series.Add(ts.ParentTS.TSID, twin);
+              series.Add(ts.ParentTS.TSID, parent);
             }
-            twin = series[ts.ParentTS.TSID];
-            twin.AddChild(curr);
+            parent = series[ts.ParentTS.TSID];
+            parent.AddChild(curr);
           }
           else
           {
