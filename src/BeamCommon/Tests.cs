@@ -11,7 +11,7 @@ namespace BeamCommon
     {
         private static double OCSBCriticalValues(int seasonality)
         {
-            double logS = Math.Log((double)seasonality) - 0.7656451;
+            double logS = Math.Log(seasonality) - 0.7656451;
             return -0.2937411 * Math.Exp(-0.2850853 * logS - 0.05983644 * Math.Pow(logS, 2)) - 1.652202;
         }
 
@@ -139,21 +139,16 @@ namespace BeamCommon
 
             var s_YT = new NumericalVariable(simpleLagSeasonalLag.Take(length).Reverse().ToArray());
 
-            var constant = new NumericalVariable(seasonalDiff.Skip(1).Take(length).Reverse().ToArray());
-            ytStar[0] = constant;
+            ytStar[0] = new NumericalVariable(seasonalDiff.Skip(1).Take(length).Reverse().ToArray());
 
             ytStar[1] = new NumericalVariable(simpleLagDiff.Take(length).Reverse().ToArray());
 
             for (int i = 1; i <= seasonalFitOrder; i++)
             {
-                var vy = new NumericalVariable(simpleLagSeasonalLag.Skip(i).Take(length).Reverse().ToArray());
-
-                ytStar[i + 1] = vy;
+                ytStar[i + 1] = new NumericalVariable(simpleLagSeasonalLag.Skip(i).Take(length).Reverse().ToArray());
             }
 
-            var lastTerm = new NumericalVariable(simpleLagSeasonalLag.Skip(seasonality).Take(length).Reverse().ToArray());
-
-            ytStar[ytStar.Length - 1] = lastTerm;
+            ytStar[ytStar.Length - 1] = new NumericalVariable(simpleLagSeasonalLag.Skip(seasonality).Take(length).Reverse().ToArray());
 
             LinearRegressionModel model = new LinearRegressionModel(s_YT, ytStar);
 
@@ -191,21 +186,16 @@ namespace BeamCommon
 
             var s_YT = new NumericalVariable(simpleLagSeasonalLag.Take(length).Reverse().ToArray());
 
-            var constant = new NumericalVariable(seasonalDiff.Skip(1).Take(length).Reverse().ToArray());
-            ytStar[0] = constant;
+            ytStar[0] = new NumericalVariable(seasonalDiff.Skip(1).Take(length).Reverse().ToArray());
 
             ytStar[1] = new NumericalVariable(simpleLagDiff.Take(length).Reverse().ToArray());
 
             for (int i = 1; i <= seasonalFitOrder; i++)
             {
-                var vy = new NumericalVariable(simpleLagSeasonalLag.Skip(i).Take(length).Reverse().ToArray());
-
-                ytStar[i + 1] = vy;
+                ytStar[i + 1] = new NumericalVariable(simpleLagSeasonalLag.Skip(i).Take(length).Reverse().ToArray());
             }
 
-            var lastTerm = new NumericalVariable(simpleLagSeasonalLag.Skip(seasonality).Take(length).Reverse().ToArray());
-
-            ytStar[ytStar.Length - 1] = lastTerm;
+            ytStar[ytStar.Length - 1] = new NumericalVariable(simpleLagSeasonalLag.Skip(seasonality).Take(length).Reverse().ToArray());
 
             LinearRegressionModel model = null;
 
@@ -290,21 +280,16 @@ namespace BeamCommon
 
             var s_YT = new NumericalVariable(simpleLagSeasonalLag.Take(length).Reverse().ToArray());
 
-            var constant = new NumericalVariable(seasonalDiff.Skip(1).Take(length).Reverse().ToArray());
-            ytStar[0] = constant;
+            ytStar[0] = new NumericalVariable(seasonalDiff.Skip(1).Take(length).Reverse().ToArray());
 
             ytStar[1] = new NumericalVariable(simpleLagDiff.Take(length).Reverse().ToArray());
 
             for (int i = 1; i <= seasonalFitOrder; i++)
             {
-                var vy = new NumericalVariable(simpleLagSeasonalLag.Skip(i).Take(length).Reverse().ToArray());
-
-                ytStar[i + 1] = vy;
+                ytStar[i + 1] = new NumericalVariable(simpleLagSeasonalLag.Skip(i).Take(length).Reverse().ToArray());
             }
 
-            var lastTerm = new NumericalVariable(simpleLagSeasonalLag.Skip(seasonality).Take(length).Reverse().ToArray());
-
-            ytStar[ytStar.Length - 1] = lastTerm;
+            ytStar[ytStar.Length - 1] = new NumericalVariable(simpleLagSeasonalLag.Skip(seasonality).Take(length).Reverse().ToArray());
 
             LinearRegressionModel model = null;
 
@@ -382,8 +367,7 @@ namespace BeamCommon
 
             p2 += p3;
 
-            var result = p1 / p2;
-            return result;
+            return p1 / p2;
         }
 
         public static double KPSS(double[] x)
@@ -415,8 +399,7 @@ namespace BeamCommon
 
             p2 += p3;
 
-            var result = p1 / p2;
-            return result;
+            return p1 / p2;
         }
 
         public static double KPSS(IEnumerable<double> x)
@@ -453,8 +436,7 @@ namespace BeamCommon
 
             p2 += p3;
 
-            var result = p1 / p2;
-            return result;
+            return p1 / p2;
         }
     }
 }
