@@ -70,15 +70,13 @@ namespace BeamCommon
     private static Labels ADILabel(IEnumerable<double> data)
     {
       var y = data.SkipWhile(a => a == 0);
-      double elem;
       int curr_y = 0;
       int j = 0; 
       int sumADI = 0;
       
       foreach (var x in y.Skip(1))
       {
-        elem = (double)x;
-        if (elem == 0)
+        if (x == 0)
         {
           curr_y++;
           continue;
